@@ -190,7 +190,7 @@ namespace GRemote
 			if (skin.Length == 0)
 				skin = "default-" + GetDisplayName(Screen.PrimaryScreen.Bounds.Height, Screen.PrimaryScreen.Bounds.Width);
 			
-			string path = System.IO.Path.GetDirectoryName(A.GetName().CodeBase) + "\\skins\\" + skin + "\\";
+			string path = System.IO.Path.GetDirectoryName(A.Location) + "/skins/" + skin + "/";
 			
 			if (System.IO.Directory.Exists(path) == false)
 			{
@@ -666,8 +666,6 @@ namespace GRemote
 
 			gOff.DrawImage(Applets[ActivePanel].Img, Applets[ActivePanel].ImgContainer,0,0,Applets[ActivePanel].Img.Width,Applets[ActivePanel].Img.Height,GraphicsUnit.Pixel, imageAttributes);
 			e.Graphics.DrawImage(bmp,0,0,Applets[ActivePanel].ImgContainer,GraphicsUnit.Pixel);
-
-			gOff.Dispose();
 					
 		}
 
@@ -694,7 +692,7 @@ namespace GRemote
 			SendGVector(FType.GMouseBase);
 
             // White marks mask areas with no control.
-            if (color == Color.White)
+            if (color.ToArgb() == Color.White.ToArgb())
 				return;
 
 			if ((color.R == TouchPadEnFrame[1]) && (color.G == TouchPadEnFrame[2]) && (color.B == TouchPadEnFrame[3]) && (ActivePanel == TouchPadEnFrame[0]))

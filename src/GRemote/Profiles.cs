@@ -15,8 +15,18 @@ namespace GRemote
     using System.IO;
     using System.Reflection;
     using Microsoft.Win32;
-    using GRemoteProtocol;
     using System.Threading;
+
+    /// <summary>
+    /// Each profile is stored as three registry values sharing one numeric suffix, for example IP0,
+    /// Name0 and Password0.
+    /// </summary>
+    public struct sProfile
+    {
+        public string IP;
+        public string Name;
+        public string Pass;
+    }
 
     /// <summary>
     /// Settings form for connection profiles, the default profile, the autoload flag and the skin,
@@ -428,7 +438,7 @@ namespace GRemote
             Assembly thisExe = System.Reflection.Assembly.GetExecutingAssembly();
             // Skins are subfolders of "skins" next to the executable; if the saved name matches
             // none, nothing is selected.
-            SkinPath = Path.GetDirectoryName(thisExe.GetName().CodeBase) + @"\skins\";
+            SkinPath = Path.GetDirectoryName(thisExe.Location) + "/skins/";
             cbSkins.Items.Clear();
             if (Directory.Exists(SkinPath))
             {
@@ -501,13 +511,14 @@ namespace GRemote
             if (ProfileList.SelectedIndex < 0)
                 return;
 
+            // Save writes the remaining profiles from 0 up, so the last slot is the one that goes.
             // DeleteValue throws when the value does not exist, e.g. for a profile added but never
             // saved.
             try
             {
-                registryKey.DeleteValue("IP" + ProfileList.SelectedIndex.ToString());
-                registryKey.DeleteValue("Name" + ProfileList.SelectedIndex.ToString());
-                registryKey.DeleteValue("Password" + ProfileList.SelectedIndex.ToString());
+                registryKey.DeleteValue("IP" + (TabProfiles.Count - 1).ToString());
+                registryKey.DeleteValue("Name" + (TabProfiles.Count - 1).ToString());
+                registryKey.DeleteValue("Password" + (TabProfiles.Count - 1).ToString());
             }
             catch
             {
@@ -536,7 +547,7 @@ namespace GRemote
         private void cbSkins_SelectedIndexChanged(object sender, System.EventArgs e)
         {
             // The preview is 0.png inside the skin folder.
-            string tmps = SkinPath + cbSkins.Text + @"\0.png";
+            string tmps = SkinPath + cbSkins.Text + "/0.png";
 
             labSkinInfo.Text = "";
             if (File.Exists(tmps))

@@ -1,0 +1,156 @@
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Diagnostics;
+using System.Windows.Forms;
+using Xunit;
+
+namespace GRemote.Tests
+{
+	public class ScreenTests : UiTest
+	{
+		private static Welcome ShowWelcome()
+		{
+			return Run(() =>
+			{
+				Welcome welcome = new Welcome();
+				welcome.Show();
+				return welcome;
+			});
+		}
+
+		private static Profiles OpenSettings(Welcome welcome)
+		{
+			Run(Get<MenuItem>(welcome, "SettingsBt").PerformClick);
+			return welcome.profiles;
+		}
+
+		private static string[] Items(ListControl list)
+		{
+			return Run(() => (list is ListBox ? (System.Collections.IList)((ListBox)list).Items : ((ComboBox)list).Items).Cast<object>().Select(i => i.ToString()).ToArray());
+		}
+
+		private static void SaveProfile(int i, string name, string ip)
+		{
+			Key.SetValue("Name" + i, name);
+			Key.SetValue("IP" + i, ip);
+			Key.SetValue("Password" + i, "pw");
+		}
+
+		[Fact]
+		public void WelcomeListsTheSavedProfilesAndSelectsTheDefault()
+		{
+			SaveProfile(0, "home", "10.0.0.1");
+			SaveProfile(1, "work", "10.0.0.2");
+			Key.SetValue("Default", "1");
+			Welcome welcome = ShowWelcome();
+			ComboBox combo = Get<ComboBox>(welcome, "ProfilesCombo");
+			Assert.Equal(new[] { "home(10.0.0.1)", "work(10.0.0.2)" }, Items(combo));
+			Assert.Equal(1, Run(() => combo.SelectedIndex));
+
+			Key.SetValue("Default", "");
+			Run(welcome.ProfilesLoad);
+			Assert.Equal(0, Run(() => combo.SelectedIndex));
+		}
+
+		[Fact]
+		public void SettingsAddsSavesDeletesAndMarksTheDefault()
+		{
+			Welcome welcome = ShowWelcome();
+			Profiles settings = OpenSettings(welcome);
+			TextBox name = Get<TextBox>(settings, "EdProfile"), ip = Get<TextBox>(settings, "EdAddressIP");
+			Button add = Get<Button>(settings, "BtAdd");
+			ListBox list = Get<ListBox>(settings, "ProfileList");
+
+			Run(() => ip.Text = "10.0.0");
+			Assert.False(add.Enabled);
+			Run(() => ip.Text = "10.0.0.7");
+			Assert.True(add.Enabled);
+			Assert.Equal("Enter profile name!!!", Message(add.PerformClick));
+			Run(() =>
+			{
+				name.Text = "pc";
+				Get<TextBox>(settings, "EdPassword").Text = "secret";
+				add.PerformClick();
+				ip.Text = "10.0.0.8";
+				name.Text = "lab";
+				add.PerformClick();
+				list.SelectedIndex = 1;
+				Get<MenuItem>(settings, "btSetAsDefault").PerformClick();
+				Get<CheckBox>(settings, "LoadChb").Checked = true;
+			});
+			Assert.Equal(new[] { "pc(10.0.0.7)", "lab(10.0.0.8)*" }, Items(list));
+			Run(Get<MenuItem>(settings, "Save").PerformClick);
+			Assert.Equal(new object[] { "pc", "10.0.0.7", "secret", "lab", "1", "1" }, new[] { "Name0", "IP0", "Password0", "Name1", "Default", "AutoLoad" }.Select(v => Key.GetValue(v)));
+
+			settings = OpenSettings(welcome);
+			list = Get<ListBox>(settings, "ProfileList");
+			Run(() =>
+			{
+				list.SelectedIndex = 0;
+				Get<MenuItem>(settings, "btDelete").PerformClick();
+				Get<MenuItem>(settings, "Save").PerformClick();
+			});
+			Assert.Equal(new[] { "lab(10.0.0.8)" }, Items(Get<ComboBox>(welcome, "ProfilesCombo")));
+			Assert.Equal(new[] { "lab", "10.0.0.8", null }, new[] { "Name0", "IP0", "IP1" }.Select(v => Key.GetValue(v)));
+		}
+
+		[Fact]
+		public void FindFillsInThePcOrSaysNotFound()
+		{
+			Profiles settings = OpenSettings(ShowWelcome());
+			TextBox ip = Get<TextBox>(settings, "EdAddressIP");
+			Button find = Get<Button>(settings, "BtFind");
+			Run(find.PerformClick);
+			Assert.Equal("10.56.56.1", Run(() => ip.Text));
+			Assert.Equal(Dns.GetHostName(), Run(() => Get<TextBox>(settings, "EdProfile").Text));
+
+			// With no PC on its link the phone's broadcast comes back to itself alone.
+			Process.Start("ip", "route replace 255.255.255.255/32 dev lo").WaitForExit();
+			try
+			{
+				Run(find.PerformClick);
+				Assert.Equal("Not found.", Run(() => ip.Text));
+			}
+			finally
+			{
+				Process.Start("ip", "route replace 255.255.255.255/32 dev gr-phone").WaitForExit();
+			}
+		}
+
+		[Fact]
+		public void SkinsTabPreviewsEachSkinAndThePanelLoadsConsecutivePanels()
+		{
+			string skins = Path.Combine(Path.GetDirectoryName(typeof(Welcome).Assembly.Location), "skins");
+			string gap = Path.Combine(skins, "gap"), empty = Path.Combine(skins, "empty");
+			Directory.CreateDirectory(gap);
+			Directory.CreateDirectory(empty);
+			try
+			{
+				foreach (string file in new[] { "0.png", "0-mask.png" })
+					File.Copy(Path.Combine(skins, "default-QVGA", file), Path.Combine(gap, file));
+				foreach (string file in new[] { ".png", "-mask.png" })
+					File.Copy(Path.Combine(skins, "default-QVGA", "1" + file), Path.Combine(gap, "2" + file));
+
+				Profiles settings = OpenSettings(ShowWelcome());
+				ComboBox combo = Get<ComboBox>(settings, "cbSkins");
+				Label info = Get<Label>(settings, "labSkinInfo");
+				Assert.Equal(new[] { "default-QVGA", "empty", "gap" }, Items(combo).OrderBy(s => s));
+				Assert.Equal("default-QVGA", Run(() => combo.Text));
+				Assert.Equal("Designed for QVGA display", Run(() => info.Text));
+				Run(() => combo.SelectedItem = "empty");
+				Assert.Equal("Wrong skin directory!!!", Run(() => info.Text));
+
+				Assert.Equal(2, Get<int>(Phone(5601, "pw"), "ActivePanelMax"));
+				Dispose();
+				Key.SetValue("Skin", "gap");
+				Assert.Equal(1, Get<int>(Phone(5602, "pw"), "ActivePanelMax"));
+			}
+			finally
+			{
+				Directory.Delete(gap, true);
+				Directory.Delete(empty, true);
+			}
+		}
+	}
+}
