@@ -130,6 +130,7 @@ namespace GRemote.Tests
 			{
 				GRemote panel = Phone(5618, "pw");
 				pc.Request(10, 2);
+				Assert.Equal(0, Get<int>(panel, "ActivePanel"));
 				Assert.Contains("display orientation 90 degrees", NativeErrors(() => pc.Request(10, 1), "display orientation 90"));
 				Assert.Equal(1, Get<int>(panel, "ActivePanel"));
 
