@@ -40,17 +40,27 @@ namespace GRemote.Tests
 		[Fact]
 		public void WelcomeListsTheSavedProfilesAndSelectsTheDefault()
 		{
-			SaveProfile(0, "home", "10.0.0.1");
-			SaveProfile(1, "work", "10.0.0.2");
+			SaveProfile(0, "home", "10.56.56.3");
+			SaveProfile(1, "work", "10.56.56.4");
 			Key.SetValue("Default", "1");
 			Welcome welcome = ShowWelcome();
 			ComboBox combo = Get<ComboBox>(welcome, "ProfilesCombo");
-			Assert.Equal(new[] { "home(10.0.0.1)", "work(10.0.0.2)" }, Items(combo));
+			Assert.Equal(new[] { "home(10.56.56.3)", "work(10.56.56.4)" }, Items(combo));
 			Assert.Equal(1, Run(() => combo.SelectedIndex));
 
 			Key.SetValue("Default", "");
 			Run(welcome.ProfilesLoad);
 			Assert.Equal(0, Run(() => combo.SelectedIndex));
+
+			// Picked through the list's keyboard, as the user does; Go connects to that profile.
+			Run(() =>
+			{
+				combo.Focus();
+				combo.DroppedDown = true;
+				SendKeys.SendWait("{DOWN}{ENTER}");
+			});
+			Press(Get<PictureBox>(welcome, "Tlo"), "OnMouseUp", 175, 150);
+			Assert.Equal("10.56.56.4", welcome.gremote.UDP.IP);
 		}
 
 		[Fact]

@@ -238,6 +238,7 @@ namespace GRemote
 			this.ExitBtn.Click += new System.EventHandler(this.ExitBtn_Click);
 			this.SettingsBt.Text = "Settings";
 			this.SettingsBt.Click += new System.EventHandler(this.ProfilesBt_Click);
+			this.ProfilesCombo.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			this.ProfilesCombo.Font = new System.Drawing.Font("Tahoma", 10f, System.Drawing.FontStyle.Bold);
 			this.ProfilesCombo.Location = new System.Drawing.Point(11, 94);
 			this.ProfilesCombo.Name = "ProfilesCombo";
