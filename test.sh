@@ -13,7 +13,7 @@ server=$!
 runner=$(find ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48 -name xunit.console.exe)
 # HOME holds the Mono registry, so the tests touch no user's profiles.
 set +e
-DISPLAY= on_phone_screen env HOME="$run" GREMOTE_TILT="$run/tilt" \
+DISPLAY= on_phone_screen env HOME="$run" GREMOTE_TILT="$run/tilt" GREMOTE_SERVER_LOG="$run/server.log" \
 	mono "$runner" tests/bin/Debug/net48/GRemote.Tests.dll -noshadow -parallel none | tee "$run/tests.log"
 status=${PIPESTATUS[0]}
 awk '/Total: / { gsub(",", ""); print "tests: " $3 - $5 - $7 - $9 " passed, " $5 + $7 " failed" }' "$run/tests.log"

@@ -102,22 +102,29 @@ namespace GRemote.Tests
 		}
 
 		/// <summary>
-		/// Waits for a message box, closes it and returns its text; null when none comes.
+		/// Waits for a message box, runs the check given while it is shown, closes it and returns
+		/// its text once the code that showed it has gone on; null when none comes.
 		/// </summary>
-		protected static string Message(int seconds)
+		protected static string Message(int seconds, Action shown = null)
 		{
 			for (DateTime end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; Thread.Sleep(50))
 			{
-				string text = Run(() =>
+				Form box = Run(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm"));
+				if (box != null)
 				{
-					Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm");
-					if (box == null)
-						return null;
-					box.Close();
+					try
+					{
+						if (shown != null)
+							shown();
+					}
+					finally
+					{
+						Run(box.Close);
+						// The code that showed the box goes on once the box's own loop has ended.
+						WaitFor(() => !box.Modal);
+					}
 					return Get<string>(box, "msgbox_text");
-				});
-				if (text != null)
-					return text;
+				}
 			}
 			return null;
 		}
@@ -194,7 +201,7 @@ namespace GRemote.Tests
 			return Read(path);
 		}
 
-		private static string Read(string path)
+		protected static string Read(string path)
 		{
 			using (StreamReader reader = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
 				return reader.ReadToEnd();

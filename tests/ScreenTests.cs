@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -61,6 +62,70 @@ namespace GRemote.Tests
 			});
 			Press(Get<PictureBox>(welcome, "Tlo"), "OnMouseUp", 175, 150);
 			Assert.Equal("10.56.56.4", welcome.gremote.UDP.IP);
+		}
+
+		private static void Go(Welcome welcome, int profile)
+		{
+			Run(() => Get<ComboBox>(welcome, "ProfilesCombo").SelectedIndex = profile);
+			Press(Get<PictureBox>(welcome, "Tlo"), "OnMouseUp", 175, 150);
+		}
+
+		/// <summary>
+		/// Runs an action and waits until the stand-in server (test.sh's, at 10.56.56.1) has said
+		/// this once more.
+		/// </summary>
+		private static void ServerSays(string said, Action a)
+		{
+			string log = Environment.GetEnvironmentVariable("GREMOTE_SERVER_LOG");
+			Func<int> count = () => Read(log).Split('\n').Count(l => l.EndsWith(said));
+			int before = count();
+			a();
+			Assert.True(WaitFor(() => count() > before), "the server did not say '" + said + "'");
+		}
+
+		/// <summary>
+		/// Runs a way of leaving the panel and checks that it has done what leaving does, as on the
+		/// phone: Welcome is shown and the panel's listener stopped, already while the error's
+		/// message box (where one comes) is shown.
+		/// </summary>
+		private static void Leaves(Welcome welcome, Action a, string message = null)
+		{
+			Action left = () => Assert.True(WaitFor(() => welcome.Visible && !welcome.gremote.UDPRec.Listening), "the panel did not leave");
+			a();
+			if (message == null)
+				left();
+			else
+				Assert.Equal(message, Message(15, left));
+		}
+
+		[Fact]
+		public void EachWayOfLeavingThePanelEndsInLogoutAndTheNextGoIsAccepted()
+		{
+			SaveProfile(0, "pc", "10.56.56.1");
+			Key.SetValue("Password0", "test-password");
+			SaveProfile(1, "nobody", "10.56.56.7");
+			SaveProfile(2, "wrong", "10.56.56.1");
+			Welcome welcome = ShowWelcome();
+			Action none = () => { };
+			using (FakePc pc = new FakePc(5603))
+			{
+				// The server's commands, sent to the phone as the server does.
+				Action exit = () => pc.Send(0x66, 0x33, 1, 9), demo = () => pc.Send(0x66, 0x33, 1, 16);
+				for (int round = 0; round < 3; round++)
+				{
+					ServerSays("password accepted", () => Go(welcome, 0));
+					ServerSays("Logout", () => Leaves(welcome, exit));
+					ServerSays("password accepted", () => Go(welcome, 0));
+					ServerSays("Logout", () => Leaves(welcome, demo, "This is a DEMO version"));
+				}
+				Go(welcome, 1);
+				Leaves(welcome, none, "Connection timeout!!!");
+				ServerSays("password accepted", () => Go(welcome, 0));
+				ServerSays("Logout", () => Leaves(welcome, exit));
+				ServerSays("password rejected", () => Go(welcome, 2));
+				ServerSays("Logout", () => Leaves(welcome, none, "Authorization fail!!!"));
+				ServerSays("password accepted", () => Go(welcome, 0));
+			}
 		}
 
 		[Fact]

@@ -1015,6 +1015,11 @@ namespace GRemote
 			// Stopped before the blocking message box, so no further timeout fires while it is
 			// shown.
 			CommTimer.Stop();
+			// The box takes the screen, which deactivates the panel, as on the phone. Mono drops
+			// the deactivation of a form that a message box has disabled, so the panel is told
+			// (WM_ACTIVATE, inactive) before the box.
+			Message deactivate = Message.Create(Handle, 0x0006, IntPtr.Zero, IntPtr.Zero);
+			WndProc(ref deactivate);
   			MessageBox.Show(text,label);
 			Invalidate();
 			Hide();
