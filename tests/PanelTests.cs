@@ -1,3 +1,5 @@
+using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
@@ -69,6 +71,12 @@ namespace GRemote.Tests
 			using (FakePc pc = new FakePc(5615))
 			{
 				GRemote panel = Phone(5615, "pw");
+				// Each paint draws the skin, not only the first.
+				string skin = Path.Combine(Path.GetDirectoryName(typeof(GRemote).Assembly.Location), "skins/default-QVGA/0.png");
+				Bitmap drawn = new Bitmap(240, 320);
+				Run(() => panel.DrawToBitmap(drawn, new Rectangle(0, 0, 240, 320)));
+				Run(() => panel.DrawToBitmap(drawn, new Rectangle(0, 0, 240, 320)));
+				Assert.Equal(new Bitmap(skin).GetPixel(40, 35), drawn.GetPixel(40, 35));
 				Press(panel, "OnMouseDown", 40, 35);
 				Assert.Equal(new byte[] { 2, 0, 255, 0, 0 }, pc.Next(2));
 				Press(panel, "OnMouseUp", 40, 35);

@@ -19,11 +19,24 @@ namespace GRemote.Tests
 				comm.Export(new byte[] { 9 }, 1);
 				byte[] first = { 0x66, 0x33, 4, 1, 2, 3, 4 };
 				Assert.Equal(first, pc.Next(0x66));
+				// A request from the PC is acked and leaves the resend of the own frame running.
+				comm.Import(new byte[] { 0x66, 0x33, 1, 5 }, 4);
+				Assert.NotNull(pc.Next(0x66, 0x22));
 				Assert.Equal(first, pc.NextWithin(400, 0x66));
 				Assert.Equal(first, pc.NextWithin(400, 0x66));
 				comm.Import(new byte[] { 0x66, 0x22 }, 2);
 				Assert.Equal(new byte[] { 0x66, 0x33, 1, 9 }, pc.NextWithin(400, 0x66));
 				comm.Import(new byte[] { 0x66, 0x22 }, 2);
+				Assert.Null(pc.NextWithin(400, 0x66));
+
+				// Ten frames fill the ring; an eleventh is dropped, not written over them.
+				for (byte b = 1; b <= 11; b++)
+					comm.Export(new byte[] { b }, 1);
+				for (byte b = 1; b <= 10; b++)
+				{
+					Assert.Equal(new byte[] { 0x66, 0x33, 1, b }, pc.NextWithin(400, 0x66));
+					comm.Import(new byte[] { 0x66, 0x22 }, 2);
+				}
 				Assert.Null(pc.NextWithin(400, 0x66));
 			}
 		}

@@ -49,6 +49,12 @@ namespace GRemote.Tests
 			Assert.Equal(new[] { "home(10.56.56.3)", "work(10.56.56.4)" }, Items(combo));
 			Assert.Equal(1, Run(() => combo.SelectedIndex));
 
+			// An out-of-range Default selects nothing, and Go then does nothing.
+			Key.SetValue("Default", "5");
+			Run(welcome.ProfilesLoad);
+			Press(Get<PictureBox>(welcome, "Tlo"), "OnMouseUp", 175, 150);
+			Assert.Null(welcome.gremote);
+
 			Key.SetValue("Default", "");
 			Run(welcome.ProfilesLoad);
 			Assert.Equal(0, Run(() => combo.SelectedIndex));
@@ -150,24 +156,32 @@ namespace GRemote.Tests
 				ip.Text = "10.0.0.8";
 				name.Text = "lab";
 				add.PerformClick();
+				ip.Text = "10.0.0.9";
+				name.Text = "den";
+				add.PerformClick();
 				list.SelectedIndex = 1;
 				Get<MenuItem>(settings, "btSetAsDefault").PerformClick();
 				Get<CheckBox>(settings, "LoadChb").Checked = true;
 			});
-			Assert.Equal(new[] { "pc(10.0.0.7)", "lab(10.0.0.8)*" }, Items(list));
+			Assert.Equal(new[] { "pc(10.0.0.7)", "lab(10.0.0.8)*", "den(10.0.0.9)" }, Items(list));
 			Run(Get<MenuItem>(settings, "Save").PerformClick);
 			Assert.Equal(new object[] { "pc", "10.0.0.7", "secret", "lab", "1", "1" }, new[] { "Name0", "IP0", "Password0", "Name1", "Default", "AutoLoad" }.Select(v => Key.GetValue(v)));
 
-			settings = OpenSettings(welcome);
-			list = Get<ListBox>(settings, "ProfileList");
-			Run(() =>
+			// A delete stays after Cancel: the later profiles move down a slot, the default with them.
+			foreach (string then in new[] { "Cancel", "Save" })
 			{
-				list.SelectedIndex = 0;
-				Get<MenuItem>(settings, "btDelete").PerformClick();
-				Get<MenuItem>(settings, "Save").PerformClick();
-			});
-			Assert.Equal(new[] { "lab(10.0.0.8)" }, Items(Get<ComboBox>(welcome, "ProfilesCombo")));
-			Assert.Equal(new[] { "lab", "10.0.0.8", null }, new[] { "Name0", "IP0", "IP1" }.Select(v => Key.GetValue(v)));
+				settings = OpenSettings(welcome);
+				list = Get<ListBox>(settings, "ProfileList");
+				Run(() =>
+				{
+					list.SelectedIndex = 0;
+					Get<MenuItem>(settings, "btDelete").PerformClick();
+				});
+				Assert.Equal(then == "Cancel" ? new[] { "lab(10.0.0.8)*", "den(10.0.0.9)" } : new[] { "den(10.0.0.9)" }, Items(list));
+				Run(Get<MenuItem>(settings, then).PerformClick);
+			}
+			Assert.Equal(new[] { "den(10.0.0.9)" }, Items(Get<ComboBox>(welcome, "ProfilesCombo")));
+			Assert.Equal(new[] { "den", "10.0.0.9", null, "-1" }, new[] { "Name0", "IP0", "IP1", "Default" }.Select(v => Key.GetValue(v)));
 		}
 
 		[Fact]
@@ -220,6 +234,16 @@ namespace GRemote.Tests
 				Dispose();
 				Key.SetValue("Skin", "gap");
 				Assert.Equal(1, Get<int>(Phone(5602, "pw"), "ActivePanelMax"));
+				Dispose();
+				// A skin without a first panel loads none, and the panel goes back to Welcome.
+				Key.SetValue("Skin", "empty");
+				GRemote panel = Run(() =>
+				{
+					GRemote form = new GRemote("127.0.0.1", 5604, "pw", true);
+					form.Show();
+					return form;
+				});
+				Assert.True(WaitFor(() => panel.ParentForm.Visible && !panel.Visible));
 			}
 			finally
 			{

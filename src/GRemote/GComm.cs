@@ -111,10 +111,10 @@ namespace GRemote
 
 		public void Import(byte[] buff, int len)
 		{
-			// Any incoming packet cancels the pending resend first.
-			this.Timer.Stop();
 			if (buff[1] == this.ACK)
 			{
+				// An ACK cancels the pending resend first; a request from the peer leaves it running.
+				this.Timer.Stop();
 				// An ACK with nothing outstanding is ignored.
 				if (!this.WaitForAck)
 				{
@@ -163,6 +163,12 @@ namespace GRemote
 		/// </summary>
 		public void Export(byte[] buff, int len)
 		{
+			// Head back at Tail with a frame in flight means the ring is full: the payload is
+			// dropped rather than written over the queued frames.
+			if (this.WaitForAck && this.Head == this.Tail)
+			{
+				return;
+			}
 			this.CommFifo[this.Head].buff[0] = this.GCOMM_HEADER;
 			this.CommFifo[this.Head].buff[1] = this.REQ;
 			this.CommFifo[this.Head].buff[2] = (byte)len;

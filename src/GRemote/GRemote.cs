@@ -236,10 +236,14 @@ namespace GRemote
 				// The white border is drawn before the mask, so mask pixels win wherever they
 				// cover it.
 				Graphics graph = Graphics.FromImage(Applets[i].Mask);
+				Pen pen = new Pen(Color.White);
 				//zacieranie obramowan
-				graph.DrawRectangle(new Pen(Color.White),0,0,Applets[i].Mask.Width,Applets[i].Mask.Height);
+				graph.DrawRectangle(pen,0,0,Applets[i].Mask.Width,Applets[i].Mask.Height);
 				//rysowanie przezroczy
 				graph.DrawImage(MaskStandard,0,0);
+				pen.Dispose();
+				graph.Dispose();
+				MaskStandard.Dispose();
 
 				try
 				{
@@ -253,8 +257,9 @@ namespace GRemote
 				}
 				Applets[i].ImgContainer = new Rectangle(0,0,Applets[i].Img.Width,Applets[i].Img.Height);
 		      }
-			// If 0.png is missing this is 0. An early return above leaves it at -1.
-			ActivePanelMax = i;
+			// If 0.png is missing, or an early return above is taken, it stays -1.
+			if (i > 0)
+				ActivePanelMax = i;
 		}
 
 		/// <summary>
@@ -656,16 +661,21 @@ namespace GRemote
 			// Magenta pixels in a panel image are drawn as transparent.
 			imageAttributes.SetColorKey(Color.FromArgb(255,0,255),Color.FromArgb(255,0,255));
 			
-			// The off-screen buffer is rebuilt when the panel width changes, such as after
-			// rotation.
+			// The off-screen buffer is rebuilt for each paint, since its Graphics is released
+			// after it, so it always has the panel's size, also after rotation.
 			if ((bmp == null) || (gOff == null) || (bmp.Width != Applets[ActivePanel].Img.Width))
 			{
+				if (bmp != null)
+					bmp.Dispose();
 				bmp = new Bitmap(Applets[ActivePanel].Img.Width,Applets[ActivePanel].Img.Height);
 				gOff = Graphics.FromImage(bmp);
 			}
 
 			gOff.DrawImage(Applets[ActivePanel].Img, Applets[ActivePanel].ImgContainer,0,0,Applets[ActivePanel].Img.Width,Applets[ActivePanel].Img.Height,GraphicsUnit.Pixel, imageAttributes);
 			e.Graphics.DrawImage(bmp,0,0,Applets[ActivePanel].ImgContainer,GraphicsUnit.Pixel);
+
+			gOff.Dispose();
+			gOff = null;
 					
 		}
 

@@ -174,6 +174,11 @@ namespace GRemote
 			this.AutoLoad.Checked = false;
 		}
 
+		private void AutoLoad_Click(object sender, System.EventArgs e)
+		{
+			this.AutoLoad.Checked = !this.AutoLoad.Checked;
+		}
+
 		private void SetupBt_Click(object sender, System.EventArgs e)
 		{
 			Setup setup = new Setup();
@@ -239,6 +244,7 @@ namespace GRemote
             // AutoLoad
             // 
             this.AutoLoad.Text = "Autoload";
+            this.AutoLoad.Click += new System.EventHandler(this.AutoLoad_Click);
             // 
             // Profiles
             // 

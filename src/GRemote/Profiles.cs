@@ -511,24 +511,35 @@ namespace GRemote
             if (ProfileList.SelectedIndex < 0)
                 return;
 
-            // Save writes the remaining profiles from 0 up, so the last slot is the one that goes.
+            // The saved profiles after the deleted one move down a slot, so the stored list keeps
+            // no gap whether Save or Cancel follows, and the last saved slot is the one that goes.
             // DeleteValue throws when the value does not exist, e.g. for a profile added but never
             // saved.
+            int last = ProfileList.SelectedIndex;
+            for (; registryKey.GetValue("IP" + (last + 1).ToString(), "").ToString() != ""; last++)
+            {
+                registryKey.SetValue("IP" + last.ToString(), registryKey.GetValue("IP" + (last + 1).ToString()));
+                registryKey.SetValue("Name" + last.ToString(), registryKey.GetValue("Name" + (last + 1).ToString()));
+                registryKey.SetValue("Password" + last.ToString(), registryKey.GetValue("Password" + (last + 1).ToString()));
+            }
             try
             {
-                registryKey.DeleteValue("IP" + (TabProfiles.Count - 1).ToString());
-                registryKey.DeleteValue("Name" + (TabProfiles.Count - 1).ToString());
-                registryKey.DeleteValue("Password" + (TabProfiles.Count - 1).ToString());
+                registryKey.DeleteValue("IP" + last.ToString());
+                registryKey.DeleteValue("Name" + last.ToString());
+                registryKey.DeleteValue("Password" + last.ToString());
             }
             catch
             {
             }
 
             TabProfiles.RemoveAt(ProfileList.SelectedIndex);
-            // Keeps Default in range when the last entry is removed; it becomes -1 once the list
-            // is empty.
-            if (Default > TabProfiles.Count - 1)
+            // Default moves down with its profile, and deleting the default itself leaves none
+            // (-1). The stored Default follows at once, as the stored profiles do.
+            if (Default == ProfileList.SelectedIndex)
+                Default = -1;
+            else if (Default > ProfileList.SelectedIndex)
                 Default--;
+            registryKey.SetValue("Default", Default.ToString());
 
             ReloadProfiles();
 
@@ -558,7 +569,10 @@ namespace GRemote
                 // Keeps the aspect ratio at the box's height and centres it: a 240x320 image at
                 // height 158 gives width 118 and Left 61.
                 pbPreview.Width = (pbPreview.Height * tmpb.Width) / tmpb.Height;
+                Image previous = pbPreview.Image;
                 pbPreview.Image = tmpb;
+                if (previous != null)
+                    previous.Dispose();
                 pbPreview.Left = (tabPage2.Width - pbPreview.Width) / 2;
             }
             else
@@ -625,6 +639,7 @@ namespace GRemote
             tabControl1.Height = (Screen.PrimaryScreen.WorkingArea.Height) - (int )((26*graphics1.DpiX)/96);
             if (graphics1.DpiX == 192)
                 tabControl1.Height += 3;
+            graphics1.Dispose();
  
        }
     }

@@ -187,7 +187,8 @@ namespace GRemote
 
 		private void Tlo_MouseUp(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
-			if (this.ProfilesCombo.Items.Count == 0)
+			// Go does nothing while no profile is selected, as after an out-of-range Default.
+			if (this.ProfilesCombo.Items.Count == 0 || this.ProfilesCombo.SelectedIndex < 0)
 			{
 				return;
 			}
