@@ -7,17 +7,6 @@ using System.Windows.Forms;
 
 namespace GRemote
 {
-	/// <summary>
-	/// Each profile is stored as three registry values sharing one numeric suffix, for example IP0,
-	/// Name0 and Password0.
-	/// </summary>
-	public struct sProfile
-	{
-		public string IP;
-		public string Name;
-		public string Pass;
-	}
-
 	public class Profiles : System.Windows.Forms.Form
 	{
 		private System.ComponentModel.IContainer components;
