@@ -48,7 +48,7 @@ namespace GRemote
 
 		private tGComm.tCommBuff[] CommFifo;
 
-		private delegateGCommOnRecive h;
+		private delegateGCommOnRecive handlers;
 
 		public event delegateGCommOnRecive OnRecive
 		{
@@ -57,12 +57,12 @@ namespace GRemote
 			[MethodImpl(MethodImplOptions.Synchronized)]
 			add
 			{
-				this.h = (delegateGCommOnRecive)Delegate.Combine(this.h, value);
+				this.handlers = (delegateGCommOnRecive)Delegate.Combine(this.handlers, value);
 			}
 			[MethodImpl(MethodImplOptions.Synchronized)]
 			remove
 			{
-				this.h = (delegateGCommOnRecive)Delegate.Remove(this.h, value);
+				this.handlers = (delegateGCommOnRecive)Delegate.Remove(this.handlers, value);
 			}
 		}
 
@@ -79,7 +79,7 @@ namespace GRemote
 			}
 			this.Head = (this.Tail = 0);
 			this.WaitForAck = false;
-			this.h = null;
+			this.handlers = null;
 		}
 
 		/// <summary>
@@ -136,22 +136,22 @@ namespace GRemote
 			}
 			else
 			{
-				byte[] array = new byte[5];
-				byte[] array2 = new byte[len];
+				byte[] ack = new byte[5];
+				byte[] payload = new byte[len];
 				// Drops a frame whose length byte does not match, without sending an ACK.
 				if ((int)buff[2] != len - 3)
 				{
 					return;
 				}
-				array[0] = this.GCOMM_HEADER;
-				array[1] = this.ACK;
+				ack[0] = this.GCOMM_HEADER;
+				ack[1] = this.ACK;
 				// The ACK is sent before the handler runs, so a slow handler does not trigger a
 				// resend from the other side.
-				this.UDP.Socket.SendTo(array, 2, SocketFlags.None, this.UDP.EP);
-				Array.Copy(buff, 3, array2, 0, len - 3);
-				if (this.h != null)
+				this.UDP.Socket.SendTo(ack, 2, SocketFlags.None, this.UDP.EP);
+				Array.Copy(buff, 3, payload, 0, len - 3);
+				if (this.handlers != null)
 				{
-					this.h(array2, len - 3);
+					this.handlers(payload, len - 3);
 				}
 			}
 		}

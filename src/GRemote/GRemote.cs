@@ -177,11 +177,11 @@ namespace GRemote
 			string filename;
 			string maskname;
 			int i;
-			System.Reflection.Assembly A = System.Reflection.Assembly.GetExecutingAssembly();
+			System.Reflection.Assembly thisExe = System.Reflection.Assembly.GetExecutingAssembly();
 			string skin;
 			
-			RegistryKey S = Registry.CurrentUser.CreateSubKey("SOFTWARE\\GRemote");
-			skin = S.GetValue("Skin","").ToString();
+			RegistryKey registryKey = Registry.CurrentUser.CreateSubKey("SOFTWARE\\GRemote");
+			skin = registryKey.GetValue("Skin","").ToString();
 			
 			// A stored "default" selects the VGA skin.
 			if (skin == "default")
@@ -190,7 +190,7 @@ namespace GRemote
 			if (skin.Length == 0)
 				skin = "default-" + GetDisplayName(Screen.PrimaryScreen.Bounds.Height, Screen.PrimaryScreen.Bounds.Width);
 			
-			string path = System.IO.Path.GetDirectoryName(A.Location) + "/skins/" + skin + "/";
+			string path = System.IO.Path.GetDirectoryName(thisExe.Location) + "/skins/" + skin + "/";
 			
 			if (System.IO.Directory.Exists(path) == false)
 			{

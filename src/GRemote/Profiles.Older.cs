@@ -61,15 +61,15 @@ namespace GRemote
 			RegistryKey registryKey = Registry.CurrentUser.CreateSubKey("SOFTWARE\\GRemote");
 			this.ProfilesList.Items.Clear();
 			int i = 0;
-			string text;
+			string name;
 			for (;;)
 			{
-				text = registryKey.GetValue("Name" + i, "").ToString();
-				if (text == "")
+				name = registryKey.GetValue("Name" + i, "").ToString();
+				if (name == "")
 				{
 					break;
 				}
-				this.ProfilesList.Items.Add(text);
+				this.ProfilesList.Items.Add(name);
 				i++;
 			}
 			if (this.ProfilesList.Items.Count > 0)
@@ -100,34 +100,34 @@ namespace GRemote
 			{
 				return;
 			}
-			int num = 0;
-			ArrayList arrayList = new ArrayList();
-			sProfile sProfile;
+			int index = 0;
+			ArrayList profiles = new ArrayList();
+			sProfile profile;
 			while (true)
 			{
-				sProfile.IP = registryKey.GetValue("IP" + num, "").ToString();
-				sProfile.Name = registryKey.GetValue("Name" + num, "").ToString();
-				sProfile.Pass = registryKey.GetValue("Password" + num, "").ToString();
+				profile.IP = registryKey.GetValue("IP" + index, "").ToString();
+				profile.Name = registryKey.GetValue("Name" + index, "").ToString();
+				profile.Pass = registryKey.GetValue("Password" + index, "").ToString();
 				// The false argument means a missing value does not throw, so the empty end entry
 				// can be deleted too.
-				registryKey.DeleteValue("IP" + num, false);
-				registryKey.DeleteValue("Name" + num, false);
-				registryKey.DeleteValue("Password" + num, false);
-				if (sProfile.IP == "")
+				registryKey.DeleteValue("IP" + index, false);
+				registryKey.DeleteValue("Name" + index, false);
+				registryKey.DeleteValue("Password" + index, false);
+				if (profile.IP == "")
 				{
 					break;
 				}
-				arrayList.Add(sProfile);
-				num++;
+				profiles.Add(profile);
+				index++;
 			}
 			// List position equals registry index only because both are read in the same order
 			// from 0.
-			arrayList.RemoveAt(this.ProfilesList.SelectedIndex);
-			for (int i = 0; i < arrayList.Count; i++)
+			profiles.RemoveAt(this.ProfilesList.SelectedIndex);
+			for (int i = 0; i < profiles.Count; i++)
 			{
-				registryKey.SetValue("IP" + i, ((sProfile)arrayList[i]).IP);
-				registryKey.SetValue("Name" + i, ((sProfile)arrayList[i]).Name);
-				registryKey.SetValue("Password" + i, ((sProfile)arrayList[i]).Pass);
+				registryKey.SetValue("IP" + i, ((sProfile)profiles[i]).IP);
+				registryKey.SetValue("Name" + i, ((sProfile)profiles[i]).Name);
+				registryKey.SetValue("Password" + i, ((sProfile)profiles[i]).Pass);
 			}
 			// Indices have just shifted, so the stored Default is cleared. Welcome then falls back
 			// to the first profile.

@@ -375,7 +375,7 @@ namespace GRemote
         {
             string strRegex = @"^([1-9]|[1-9][0-9]|1[0-9][0-9]|2[0-4][0-9]|25[0-5])(\.([0-9]|[1-9][0-9]|1[0-9][0-9]|2[0-4][0-9]|25[0-5])){3}$";
             Regex myRegex = new Regex(strRegex);
-            Boolean b1 = false;
+            Boolean valid = false;
             string tmps;
             int i;
 
@@ -387,15 +387,15 @@ namespace GRemote
             tmps = EdAddressIP.Text.Substring(0, i);
             if (tmps == "")
             {
-                b1 = false;
+                valid = false;
             }
             else
             {
-                b1 = myRegex.IsMatch(tmps);
+                valid = myRegex.IsMatch(tmps);
             }
 
 
-            BtAdd.Enabled = b1;
+            BtAdd.Enabled = valid;
         }
 
         private void Profiles_Load(object sender, EventArgs e)
@@ -633,13 +633,13 @@ namespace GRemote
 
         private void Profiles_Activated(object sender, EventArgs e)
         {
-            Graphics graphics1 = this.CreateGraphics();
+            Graphics graphics = this.CreateGraphics();
             // Fills the working area minus 26 px at 96 DPI scaled to the current DPI, which is 52
             // px at 192 DPI before the extra 3.
-            tabControl1.Height = (Screen.PrimaryScreen.WorkingArea.Height) - (int )((26*graphics1.DpiX)/96);
-            if (graphics1.DpiX == 192)
+            tabControl1.Height = (Screen.PrimaryScreen.WorkingArea.Height) - (int )((26*graphics.DpiX)/96);
+            if (graphics.DpiX == 192)
                 tabControl1.Height += 3;
-            graphics1.Dispose();
+            graphics.Dispose();
  
        }
     }

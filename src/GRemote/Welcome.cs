@@ -62,12 +62,12 @@ namespace GRemote
 			// The background image size is set only for widths 240, 320 and 480; any other width
 			// keeps the designer size of 240x348. Height is width times 1.45, for example 320
 			// gives 464.
-			int num = base.Width;
-			if (num != 240)
+			int width = base.Width;
+			if (width != 240)
 			{
-				if (num != 320)
+				if (width != 320)
 				{
-					if (num == 480)
+					if (width == 480)
 					{
 						this.Tlo.Width = 480;
 						this.Tlo.Height = 696;
@@ -112,26 +112,25 @@ namespace GRemote
 		public void ProfilesLoad()
 		{
 			RegistryKey registryKey = Registry.CurrentUser.CreateSubKey("SOFTWARE\\GRemote");
-			sProfile sProfile;
-			sProfile = default(sProfile);
+			sProfile profile = default(sProfile);
 			this.ProfilesCombo.Items.Clear();
 			this.TabProfiles.Clear();
-			int num = 0;
+			int i = 0;
 			for (;;)
 			{
-				string text = registryKey.GetValue("IP" + num, "").ToString();
-				string text2 = registryKey.GetValue("Name" + num, "").ToString();
-				string text3 = registryKey.GetValue("Password" + num, "").ToString();
-				if (text == "")
+				string ip = registryKey.GetValue("IP" + i, "").ToString();
+				string name = registryKey.GetValue("Name" + i, "").ToString();
+				string password = registryKey.GetValue("Password" + i, "").ToString();
+				if (ip == "")
 				{
 					break;
 				}
-				sProfile.IP = text;
-				sProfile.Name = text2;
-				sProfile.Pass = text3;
-				this.TabProfiles.Add(sProfile);
-				this.ProfilesCombo.Items.Add(text2 + "(" + text + ")");
-				num++;
+				profile.IP = ip;
+				profile.Name = name;
+				profile.Pass = password;
+				this.TabProfiles.Add(profile);
+				this.ProfilesCombo.Items.Add(name + "(" + ip + ")");
+				i++;
 			}
 			// An empty Default selects the first profile. A non-numeric or out-of-range Default is
 			// ignored, which leaves nothing selected.
