@@ -46,7 +46,7 @@ namespace GRemote
 		/// </summary>
 		private readonly int FifoBuffers = 10;
 
-		private tGComm.tCommBuff[] CommFifo;
+		private tCommBuff[] CommFifo;
 
 		private delegateGCommOnRecive handlers;
 
@@ -71,13 +71,13 @@ namespace GRemote
 			this.Timer = new cStoper();
 			this.Timer.OnTimeout += new delegateOnTimerCallback(this.Timer_OnTimeout);
 			this.SetEP(IP, port);
-			this.CommFifo = new tGComm.tCommBuff[this.FifoBuffers];
+			this.CommFifo = new tCommBuff[this.FifoBuffers];
 			for (int i = 0; i < this.FifoBuffers; i++)
 			{
 				this.CommFifo[i].len = 0;
 				this.CommFifo[i].buff = new byte[255];
 			}
-			this.Head = (this.Tail = 0);
+			this.Head = this.Tail = 0;
 			this.WaitForAck = false;
 			this.handlers = null;
 		}
@@ -139,7 +139,7 @@ namespace GRemote
 				byte[] ack = new byte[5];
 				byte[] payload = new byte[len];
 				// Drops a frame whose length byte does not match, without sending an ACK.
-				if ((int)buff[2] != len - 3)
+				if (buff[2] != len - 3)
 				{
 					return;
 				}

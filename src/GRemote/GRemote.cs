@@ -473,15 +473,13 @@ namespace GRemote
 
 		private void OnUDPRecive(Object sender, ReceivedEventArgs e)
 		{
-			byte[] NowyBufor = e.Data;
-
-			if(NowyBufor[0] == 0x66) // ip tak by bylo znacznie szybciej, bo wiekszosc jest o 0x66, ale niestety UDP nie gwarantuje odbioru po kolei, wiec to byloby bez sensu.
+			if(e.Data[0] == 0x66) // ip tak by bylo znacznie szybciej, bo wiekszosc jest o 0x66, ale niestety UDP nie gwarantuje odbioru po kolei, wiec to byloby bez sensu.
 				if (GComm != null)
 					GComm.Import(e.Data,e.Len);
 
 			// A 0x06 reply to the 0x05 heartbeat resets the timeout count. Without it
 			// AuthTimer_OnTimeout fires.
-			switch(NowyBufor[0])
+			switch(e.Data[0])
 			{
 				case 0x06:
 					CommTimer.CoutFromStart = 0;

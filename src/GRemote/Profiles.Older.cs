@@ -147,7 +147,7 @@ namespace GRemote
         private void NewBt_Click(object sender, System.EventArgs e)
         {
             AddProfile addProfile = new AddProfile(this);
-            DialogResult dialogResult = addProfile.ShowDialog();
+            addProfile.ShowDialog();
             addProfile.Dispose();
             this.ReloadList();
         }

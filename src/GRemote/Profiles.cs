@@ -302,15 +302,14 @@ namespace GRemote
         void FindUDPRecive(object sender, ReceivedEventArgs e)
         {
             string tmps;
-            byte[] tmpb = e.Data;
 
             // Only the first search reply is kept; once IPAddressText is set, later replies are
             // ignored. Byte 0 is the frame type and the rest is the host name in ASCII.
-            if (tmpb[0] == Convert.ToByte(FType.EchoSearchRes) && IPAddressText.Length == 0)
+            if (e.Data[0] == (byte)FType.EchoSearchRes && IPAddressText.Length == 0)
             {
                 tmps = e.RemoteHost.ToString();
                 IPAddressText = tmps.Substring(0, tmps.IndexOf(':'));
-                Hostname = Encoding.ASCII.GetString(tmpb, 1, e.Len - 1);
+                Hostname = Encoding.ASCII.GetString(e.Data, 1, e.Len - 1);
             }
 
 
