@@ -276,7 +276,7 @@ namespace GRemote
 			ParentForm.BringToFront();
 			ParentForm.Show();
 		
-			ExitFrame[0] = 0x11;
+			ExitFrame[0] = (byte)FType.Logout;
 		    UDP.Socket.SendTo(ExitFrame,1,SocketFlags.None,UDP.EP);
 		}
 
@@ -367,7 +367,7 @@ namespace GRemote
 					AuthUtils auth = new AuthUtils();
 					HashedPass = auth.GenerateHashedPass(buff,Password);
 					
-					Out[0] = 2;
+					Out[0] = (byte)FConfig.AuthRes;
 
 					for(i=0;i<32;i++)
 					{
@@ -391,7 +391,7 @@ namespace GRemote
 					CommState = FConfig.ConnectionEstablished;
 					CommTimer.CoutFromStart = 0;
 
-					Out[0] = 0;
+					Out[0] = (byte)FConfig.PVersion;
 					Out[1] = 1;
 					Out[2] = 0;
 					Out[3] = 1;
@@ -481,7 +481,7 @@ namespace GRemote
 			// AuthTimer_OnTimeout fires.
 			switch(e.Data[0])
 			{
-				case 0x06:
+				case (byte)FType.EchoAck:
 					CommTimer.CoutFromStart = 0;
 					break;
 			}
@@ -594,7 +594,7 @@ namespace GRemote
 			
 			if (UDP.EP != null)
 			{
-				StopFrame[0] = 0x11;
+				StopFrame[0] = (byte)FType.Logout;
 		        UDP.Socket.SendTo(StopFrame,1,SocketFlags.None,UDP.EP);
 			}
 			
@@ -705,16 +705,16 @@ namespace GRemote
 
 			if ((color.R == TouchPadEnFrame[1]) && (color.G == TouchPadEnFrame[2]) && (color.B == TouchPadEnFrame[3]) && (ActivePanel == TouchPadEnFrame[0]))
 			{
-				byte[] StopFrame = new byte[5];
+				byte[] DownFrame = new byte[5];
 				if (NormalTouchpad)
 					TPadInfo.ClickStoper.Start(10,20);				
 
 				TPadInfo.CanMove = true;
 				TPadInfo.MoveXPos = e.X;
 				TPadInfo.MoveYPos = e.Y;
-				StopFrame[0] = 0x0f;
+				DownFrame[0] = (byte)FType.TouchPadDown;
 
-				UDP.Socket.SendTo(StopFrame,1,SocketFlags.None,UDP.EP);
+				UDP.Socket.SendTo(DownFrame,1,SocketFlags.None,UDP.EP);
 			}
 
 			if ((color.R == ScrollEnFrame[1]) && (color.G == ScrollEnFrame[2]) && (color.B == ScrollEnFrame[3]) && (ActivePanel == ScrollEnFrame[0]))
@@ -727,7 +727,7 @@ namespace GRemote
 			// heartbeat timer runs.
 			if (Timer.Enabled)
 			{
-				MouseDownFrame[0]  = 2;
+				MouseDownFrame[0]  = (byte)FType.MouseDown;
 				MouseDownFrame[1]  = (byte)ActivePanel;
 				MouseDownFrame[2]  = color.R;
 				MouseDownFrame[3]  = color.G;
@@ -746,7 +746,7 @@ namespace GRemote
 
 			if (TPadInfo.CanMove)
 			{
-				UpFrame[0] = 0x0e;
+				UpFrame[0] = (byte)FType.TouchPadUp;
 				UpFrame[1] = (byte)TPadInfo.ClickStoper.CoutFromStart;
 				UDP.Socket.SendTo(UpFrame,2,SocketFlags.None,UDP.EP);
 			}
@@ -757,7 +757,7 @@ namespace GRemote
 			
 			if (Timer.Enabled)
 			{
-				MouseDownFrame[0]  = 3;
+				MouseDownFrame[0]  = (byte)FType.MouseUp;
 				UDP.Socket.SendTo(MouseDownFrame,5,SocketFlags.None,UDP.EP);
 			}
 		}
@@ -781,7 +781,7 @@ namespace GRemote
 				ticks/=25;
 
 				// -128 = up, 127 = down
-				MoveFrame[0] = 0x07;
+				MoveFrame[0] = (byte)FType.ScrollWheel;
 				MoveFrame[1] = Convert.ToByte(ticks+128);
 				UDP.Socket.SendTo(MoveFrame,2,SocketFlags.None,UDP.EP);
 			}
@@ -807,7 +807,7 @@ namespace GRemote
 					TPadInfo.MoveYPos = e.Y;
 
 					// -128 = lewo, 127 = prawo
-					MoveFrame[0] = 0x0d;
+					MoveFrame[0] = (byte)FType.TouchPadMove;
 					try
 					{
 						// Convert.ToByte throws outside 0..255. The frame is then dropped.
@@ -842,7 +842,7 @@ namespace GRemote
 						MoveY = -120;
 
 					// -128 = lewo, 127 = prawo
-					MoveFrame[0] = 0x10;
+					MoveFrame[0] = (byte)FType.TouchpadDiff;
 					try
 					{
 						MoveFrame[1] = Convert.ToByte(MoveX+128);
@@ -890,7 +890,7 @@ namespace GRemote
 				case tTimerState.Idle:
 
 					// Heartbeat sent every Interval (1000 ms) while Idle.
-					StateFrame[0] = 0x05;
+					StateFrame[0] = (byte)FType.EchoPing;
 		            UDP.Socket.SendTo(StateFrame,1,SocketFlags.None,UDP.EP);
 
 					break;
@@ -958,7 +958,7 @@ namespace GRemote
 
 			byte[] KeyFrame = new byte[7]; 
 
-			KeyFrame[0] = 0x0a;
+			KeyFrame[0] = (byte)FType.KeyDown;
 			KeyFrame[1] = (byte)e.KeyCode;
 			// Frame 0x0a carries the key code, the Ctrl, Alt and Shift flags, and the panel: 6
 			// bytes.
@@ -974,7 +974,7 @@ namespace GRemote
 		{
 			byte[] KeyFrame = new byte[7]; 
 
-			KeyFrame[0] = 0x0b;
+			KeyFrame[0] = (byte)FType.KeyUp;
 			KeyFrame[1] = (byte)e.KeyCode;
 			KeyFrame[2] = Convert.ToByte(e.Control ? 1:0);
 			KeyFrame[3] = Convert.ToByte(e.Alt ? 1:0);
@@ -991,7 +991,7 @@ namespace GRemote
 		{
 			byte[] KeyFrame = new byte[7]; 
 			
-			KeyFrame[0] = 0x0c;
+			KeyFrame[0] = (byte)FType.KeyPress;
 			// Only the low byte of the character is sent.
 			KeyFrame[1] = (byte)e.KeyChar;
 			KeyFrame[2] = (byte)ActivePanel;
