@@ -281,7 +281,7 @@ namespace GRemote
 		}
 
 
-		public delegate void Exit2WelcomeCallback();
+		public delegate void VoidCallback();
 		
 		private void DemoCallback()
 		{
@@ -402,7 +402,7 @@ namespace GRemote
 					break;
 				
 				case FConfig.Exit2Welcome:
-					Invoke(new Exit2WelcomeCallback(this.Exit2Welcome));
+					Invoke(new VoidCallback(this.Exit2Welcome));
 					break;
 				
 				case FConfig.SwitchToPanel:
@@ -411,11 +411,11 @@ namespace GRemote
 						break;
 
 					ActivePanel = buff[1];
-					Invoke(new Exit2WelcomeCallback(this.Switch2Applet));
+					Invoke(new VoidCallback(this.Switch2Applet));
 					break;
 				
 				case FConfig.OpenSipKeyboard:
-					Invoke(new Exit2WelcomeCallback(this.OpenSIPKeyboard));
+					Invoke(new VoidCallback(this.OpenSIPKeyboard));
 					break;
 				
 				case FConfig.TouchPadEn:
@@ -464,7 +464,7 @@ namespace GRemote
 				
 
 				case FConfig.DemoFrame:
-					Invoke(new Exit2WelcomeCallback(this.DemoCallback));
+					Invoke(new VoidCallback(this.DemoCallback));
 					break;
 				
 				
